@@ -1,0 +1,11 @@
+namespace LinePrint.Data
+{
+    /// <summary>
+    /// 语言类型
+    /// </summary>
+    public enum Language
+    {
+        Chinese,
+        English
+    }
+}

@@ -3,8 +3,6 @@ using LinePrint.Data;
 using LinePrint.Logic;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace LinePrint.Tests
 {
     /// <summary>

@@ -181,10 +181,9 @@ namespace LinePrint.Logic
                         sb.Append(COMMAND_ALIGNCENTER);
 
                         // The value after the two-character "居中" prefix is padded to three integer
-                        // digits and written without its decimal point. For example, "居中10.5"
-                        // becomes "0105" and "居中10" becomes "01000". A single fraction digit is
-                        // not padded to two, and an integer part longer than three digits is not
-                        // trimmed.
+                        // digits and two fraction digits and written without its decimal point. For
+                        // example, "居中10.5" becomes "01050" and "居中10" becomes "01000". An integer
+                        // part longer than three digits is not trimmed.
                         string paramTemp = param.Substring(2);
                         string[] aLength = paramTemp.Split('.');
                         lenth1 = aLength[0].Length;
@@ -199,7 +198,7 @@ namespace LinePrint.Logic
                         }
                         else
                         {
-                            sb.Append(aLength[0] + aLength[1]);
+                            sb.Append(aLength[0] + aLength[1].PadRight(2, '0'));
                         }
                     }
                     else if (param.IndexOf("居左") > -1)
@@ -208,7 +207,7 @@ namespace LinePrint.Logic
 
                         // The two-character prefix and the last character are removed first. That
                         // last character is then appended after the digits, so "居左10.5X" yields
-                        // "0105X".
+                        // "01050X".
                         string paramTemp = param.Substring(2, param.Length - 3);
 
                         string[] aLength = paramTemp.Split('.');
@@ -224,7 +223,7 @@ namespace LinePrint.Logic
                         }
                         else
                         {
-                            paramTemp = aLength[0] + aLength[1];
+                            paramTemp = aLength[0] + aLength[1].PadRight(2, '0');
                         }
                         paramTemp = paramTemp + param.Substring(param.Length - 1);
 
@@ -389,7 +388,7 @@ namespace LinePrint.Logic
             //第三、四字：份数
             if (docParams.PrintTimes < 10)
                 sb.Append("0" + docParams.PrintTimes.ToString());
-            else if (docParams.PrintTimes < 99)
+            else if (docParams.PrintTimes <= 99)
                 sb.Append(docParams.PrintTimes.ToString());
             else
                 sb.Append("01");

@@ -174,11 +174,10 @@ namespace LinePrint.Logic
             // Copy the managed byte array into the unmanaged array.
             //当编组(字符串，数据包的内存)到非托管代码，需要复制才可以
             Marshal.Copy(bytes, 0, pUnmanagedBytes, dwCount);
-            // This method returns true whether or not the send succeeded.
-            SendBytesToPrinter(szPrinterName, pUnmanagedBytes, dwCount);
+            bool bSuccess = SendBytesToPrinter(szPrinterName, pUnmanagedBytes, dwCount);
             // Free the unmanaged memory that you allocated earlier.
             Marshal.FreeCoTaskMem(pUnmanagedBytes);
-            return true;
+            return bSuccess;
         }
 
 

@@ -20,11 +20,6 @@ namespace LinePrint.Tests
             return ScriptTests.Doc(ScriptTests.Page(0, "", "", ScriptTests.Paragraph("A")));
         }
 
-        private static bool Writes(int handle)
-        {
-            return USBPrinterHelper.iniStatus(handle, "~CL") == "成功";
-        }
-
         [Fact]
         public void PrintDoc_SendsTheScriptWhenReadyAndCopiesTheState()
         {
@@ -87,11 +82,11 @@ namespace LinePrint.Tests
                 Assert.Equal("成功", USB190PrinterHelper.ConnectPrinter(1));
                 PrinterInfo printer = USB190PrinterHelper.PrinterList[1];
                 int handle = printer.DeviceHandle;
-                Assert.True(Writes(handle));
+                Assert.True(USBPrinterTests.Writes(handle));
                 Assert.Equal("联机", printer.Status);
 
                 USB190PrinterHelper.DisconnectPrinter(1);
-                Assert.False(Writes(handle));
+                Assert.False(USBPrinterTests.Writes(handle));
                 Assert.Equal(-1, printer.DeviceHandle);
                 Assert.Equal("脱机", printer.Status);
             }
@@ -205,7 +200,8 @@ namespace LinePrint.Tests
     /// </summary>
     public class USBPrinterTests
     {
-        private static bool Writes(int handle)
+        /// <summary>Whether the stand-in still takes writes on this handle.</summary>
+        internal static bool Writes(int handle)
         {
             return USBPrinterHelper.iniStatus(handle, "~CL") == "成功";
         }

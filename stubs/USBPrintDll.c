@@ -129,8 +129,9 @@ int WriteUSBPrinter(int hDev, unsigned char *buffer, unsigned int length, unsign
     text[length] = '\0';
     for (line = strtok_r(text, "\r\n", &save); line; line = strtok_r(NULL, "\r\n", &save)) {
         char addr[32], value[32];
-        if (sscanf(line, "~WN00@eep,w,%31[^,],%31s", addr, value) == 2)
-            snprintf(find_eep(h->name, addr, 1)->value, 5, "%s", value);
+        struct eep *e;
+        if (sscanf(line, "~WN00@eep,w,%31[^,],%31s", addr, value) == 2 && (e = find_eep(h->name, addr, 1)))
+            snprintf(e->value, sizeof e->value, "%s", value);
     }
     free(text);
     return 1;

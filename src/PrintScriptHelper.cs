@@ -218,7 +218,7 @@ namespace LinePrint.Logic
                             // becomes "0A").
                             str=str.Replace("##", BuildFixLenStr(inTemp, 2, "0", TDirection.Forward));
                         }
-                        sbPrint.AppendFormat(ZPLHelper.GenContentScript(str));
+                        sbPrint.Append(ZPLHelper.GenContentScript(str));
                         sbPrint.AppendLine("");
                     }
                 }

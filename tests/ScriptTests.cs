@@ -66,7 +66,7 @@ namespace LinePrint.Tests
         [Theory]
         [InlineData(0, "", "", "W###", "W###")]
         [InlineData(1, "9", "10", "W###", "W9|W10")]
-        [InlineData(2, "7", "8", "W###", "W007|W008")]
+        [InlineData(2, "7", "8", "W{1}-###}", "W{1}-007}|W{1}-008}")]
         [InlineData(3, "A", "B", "W#", "WA|WB")]
         [InlineData(4, "y", "z", "W#", "Wy|Wz")]
         [InlineData(5, "0A", "0B", "W##", "W0A|W0B")]

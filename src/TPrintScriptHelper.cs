@@ -406,8 +406,8 @@ namespace LinePrint.Logic
             //清空打印机记忆
             temp = BuildSingleScript("清空打印机", "");
             sb.Append(temp);
-            //处理每一个打印项数据
-            foreach (DictionaryEntry item in idsHT)
+            //处理每一个打印项数据（按键值顺序）
+            foreach (DictionaryEntry item in idsHT.Cast<DictionaryEntry>().OrderBy(e => e.Key))
             {
                 sb.Append(BuildItemScript((TPrintItemStyle)item.Value));
             }

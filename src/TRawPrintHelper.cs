@@ -100,7 +100,7 @@ namespace LinePrint.Logic
             {
                 {
                     // Open the file.
-                    FileStream fs = new FileStream(szFileName, FileMode.Open);
+                    FileStream fs = new FileStream(szFileName, FileMode.Open, FileAccess.Read);
                     // Create a BinaryReader on the file.
                     BinaryReader br = new BinaryReader(fs);
                     Byte[] bytes = new Byte[fs.Length];
@@ -121,7 +121,7 @@ namespace LinePrint.Logic
                     fs.Dispose();
                 }
             }
-            catch (Win32Exception)
+            catch (Exception)
             {
                 bSuccess = false;
             }
@@ -138,8 +138,8 @@ namespace LinePrint.Logic
                 {
                     IntPtr pBytes;
                     Int32 dwCount;
-                    // How many characters are in the string?
-                    dwCount = szString.Length;
+                    // How many bytes does the string take as ANSI text?
+                    dwCount = Encoding.Default.GetByteCount(szString);
                     // Assume that the printer is expecting ANSI text, and then convert
                     // the string to ANSI text.
                     pBytes = Marshal.StringToCoTaskMemAnsi(szString);

@@ -18,8 +18,8 @@ namespace LinePrint.Logic
 		/// <returns></returns>
 		public static string GetPrinterList()
 		{
-			// Rebuilding the list discards existing handles without closing them, and indexes can
-			// change.
+			// Rebuilding the list closes the existing handles first, and indexes can change.
+			USBPrinterHelper.ClosePrinter(PrinterList);
 			PrinterList.Clear();
 
 			PrinterInfo pInfo;
@@ -72,8 +72,8 @@ namespace LinePrint.Logic
 
 			PrinterInfo printerInfo = PrinterList[printerIndex];
 
-			// An existing handle is reused only if it still answers a status query; otherwise the
-			// printer is opened again.
+			// An existing handle is reused only if it still answers a status query; otherwise it is
+			// closed and the printer is opened again.
 			if (printerInfo.DeviceHandle > 0)
 			{
 				//验证打印句柄是否有效
@@ -81,6 +81,7 @@ namespace LinePrint.Logic
 				errMsg= sendCommandAndReturnBinaryMessage(printerIndex, Data.ZPL.ControlQueryStatus, out temp);
 				if (errMsg == "成功")
 					return "成功";
+				USB190DLL.CloseUSBPrinter(printerInfo.DeviceHandle);
 			}
 
 			int iRet = openPrinter(printerIndex);
@@ -296,8 +297,8 @@ namespace LinePrint.Logic
 			PrinterInfo printerInfo = PrinterList[printerIndex];
 			int iRet;
 			string name = printerInfo.Name;
-			byte[] lpBuf = new byte[name.Length + 16];
-			lpBuf = Encoding.Default.GetBytes(name);
+			byte[] lpBuf = new byte[Encoding.Default.GetByteCount(name) + 1];
+			Encoding.Default.GetBytes(name, 0, name.Length, lpBuf, 0);
 
 			fixed (byte* p_an_action = lpBuf)
 			{

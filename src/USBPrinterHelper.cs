@@ -84,10 +84,9 @@ namespace LinePrint.Logic
             int deviceHandle = -1;
             if (!string.IsNullOrEmpty(printerName))
             {
-                // This array is replaced by the result of GetBytes, so the length given here does
-                // not matter.
-                byte[] deviceNameByte = new byte[printerName.Length + 16];
-                deviceNameByte = Encoding.Default.GetBytes(printerName);
+                // The name is passed with a terminating zero byte.
+                byte[] deviceNameByte = new byte[Encoding.Default.GetByteCount(printerName) + 1];
+                Encoding.Default.GetBytes(printerName, 0, printerName.Length, deviceNameByte, 0);
                 fixed (byte* deviceNamePoint = deviceNameByte)
                 {
                     deviceHandle = USB190DLL.OpenUSBPrinter(deviceNamePoint);
@@ -782,8 +781,8 @@ namespace LinePrint.Logic
 
             bool blnNext = true;
 
-            // The loop repeats until a reply parses. If the printer never gives a usable reply,
-            // this call does not return.
+            // The loop ends after a pass: with the value when the reply parses, else with 0 (the
+            // send or read failed, or the reply is too short or not hex).
             while (blnNext)
             {
                 // The command is sent and read three times. Only the last status and reply are
@@ -810,6 +809,7 @@ namespace LinePrint.Logic
                     {
                     }
                 }
+                blnNext = false;
             }
             return returnValueInt32;
         }
@@ -851,7 +851,7 @@ namespace LinePrint.Logic
                     try
                     {
                         // This check needs only two bytes, but Substring(0, 4) needs four
-                        // characters. A shorter reply throws and is retried through the catch.
+                        // characters. A shorter reply throws, and the call returns 0.
                         if (returnMessage.Length > 15)
                         {
                             byte[] returnBytes = GetBytesFromBinaryString(returnMessage);
@@ -864,6 +864,7 @@ namespace LinePrint.Logic
                     {
                     }
                 }
+                blnNext = false;
             }
             return returnValueInt32;
         }

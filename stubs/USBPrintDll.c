@@ -88,7 +88,7 @@ int OpenUSBPrinter(unsigned char *cPrinterName)
     char names[64][256];
     int count = read_printers(names, 64), best = -1;
     size_t bestLength = 0;
-    /* The name arrives without a terminator: take the longest listed name it starts with. */
+    /* The name may arrive without a terminator: take the longest listed name it starts with. */
     for (int i = 0; i < count; i++) {
         size_t length = strlen(names[i]);
         if (length > bestLength && memcmp(cPrinterName, names[i], length) == 0) {

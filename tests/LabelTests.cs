@@ -62,14 +62,14 @@ namespace LinePrint.Tests
             {
                 Directory.CreateDirectory(folder.File("L1"));
 
-                TPrintScriptHelper.PrintDoc("L1", Items(Item("AB")), Params(false));
+                TPrintScriptHelper.PrintDoc("L1", Items(Item("AB"), Item("CD")), Params(false));
                 TPrintScriptHelper.PrintDoc("L1", Items(Item("AB")), Params(true));
                 TPrintScriptHelper.PrintDoc2("L1", Items(Item("AB")), 0, Params(false));
                 TPrintScriptHelper.PrintDoc2("L1", Items(Item("AB")), 1, Params(false));
                 TPrintScriptHelper.PrintDoc2("L1", Items(Item("AB")), 2, Params(false));
                 TPrintScriptHelper.PrintDoc2("L1", Items(Item("AB")), 2, Params(true));
 
-                string[] expected = { "|D" + ItemAB + "|I1205", "|D" + ItemAB, "|D" + ItemAB, ItemAB, ItemAB + "|I1205", ItemAB };
+                string[] expected = { "|D" + ItemAB + ItemAB.Replace("AB", "CD") + "|I1205", "|D" + ItemAB, "|D" + ItemAB, ItemAB, ItemAB + "|I1205", ItemAB };
                 for (int i = 0; i < expected.Length; i++)
                     Assert.Equal(E(expected[i]), File.ReadAllText(folder.File("L1/" + (i + 1) + ".prn")));
             }
@@ -119,11 +119,12 @@ namespace LinePrint.Tests
                 File.WriteAllText(folder.File("job.txt"), "file");
 
                 Assert.True(TRawPrintHelper.SendStringToPrinter("L1", "中文"));
-                Assert.True(TRawPrintHelper.SendStringToPrinter2("L1", "abc"));
-                Assert.True(TRawPrintHelper.SendFileToPrinter("L1", folder.File("job.txt")));
+                Assert.True(TRawPrintHelper.SendStringToPrinter2("L1", "中文abc"));
+                using (File.OpenRead(folder.File("job.txt")))   // open for reading elsewhere
+                    Assert.True(TRawPrintHelper.SendFileToPrinter("L1", folder.File("job.txt")));
 
                 Assert.Equal("中文", File.ReadAllText(folder.File("L1/1.prn")));
-                Assert.Equal("abc", File.ReadAllText(folder.File("L1/2.prn")));
+                Assert.Equal("中文abc", File.ReadAllText(folder.File("L1/2.prn")));
                 Assert.Equal("file", File.ReadAllText(folder.File("L1/3.prn")));
             }
         }

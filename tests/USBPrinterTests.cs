@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using LinePrint.Common;
 using LinePrint.Data;
 using LinePrint.Logic;
@@ -89,6 +90,11 @@ namespace LinePrint.Tests
                 Assert.False(USBPrinterTests.Writes(handle));
                 Assert.Equal(-1, printer.DeviceHandle);
                 Assert.Equal("脱机", printer.Status);
+
+                USB190PrinterHelper.ConnectPrinter(0);
+                handle = USB190PrinterHelper.PrinterList[0].DeviceHandle;
+                USB190PrinterHelper.GetPrinterList();
+                Assert.False(USBPrinterTests.Writes(handle));
             }
         }
 
@@ -350,7 +356,29 @@ namespace LinePrint.Tests
                 USBPrinterHelper.SendPrintScript(USBPrinterHelper.PrinterList1[0], "~WN00@eep,w,81,0020\n");
                 Assert.Equal(32, USBPrinterHelper.GetTZpyByGG(0, "1"));
                 Assert.EndsWith("~WN00@eep,r,81,8,15", folder.Printed("P1"));
+
+                // No value comes: checking off (sixteen zero bits), then a closed handle.
+                Session.isJianChe = false;
+                try
+                {
+                    Assert.Equal(0, Returns(() => USBPrinterHelper.GetQDsdByType(0, "TZ2")));
+                    Assert.Equal(0, Returns(() => USBPrinterHelper.GetTZpyByGG(0, "1")));
+                }
+                finally
+                {
+                    Session.isJianChe = true;
+                }
+                USBPrinterHelper.ClosePrinter(USBPrinterHelper.PrinterList1);
+                Assert.Equal(0, Returns(() => USBPrinterHelper.GetQDsdByType(0, "TZ2")));
             }
+        }
+
+        /// <summary>The call's result; fails when the call has not returned within five seconds.</summary>
+        private static int Returns(Func<int> call)
+        {
+            Task<int> task = Task.Run(call);
+            Assert.True(task.Wait(5000), "the call did not return");
+            return task.Result;
         }
     }
 }

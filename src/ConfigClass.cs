@@ -74,7 +74,7 @@ namespace LinePrint.Logic
             }
             catch (Exception ex)
             {
-                ret = ex.Message.ToString();
+                ret = ex.Message;
             }
             return ret;
         }

@@ -101,7 +101,7 @@ namespace LinePrint.Logic
 				printerInfo.WorkStatusInfo = "未知";
 				printerInfo.OriginalMessage = "";
 				// Read and write timeouts are set to 1000 ms each for the new handle.
-				USB190DLL.SetSinglePrnTimeout((int)iRet, 1000, 1000);    //设置读取返回信息超时时间：1000毫秒
+				USB190DLL.SetSinglePrnTimeout(iRet, 1000, 1000);    //设置读取返回信息超时时间：1000毫秒
 			}
 			return retValue;
 		}
@@ -364,7 +364,7 @@ namespace LinePrint.Logic
 				string temp = "";
 				for (int i = 0; i < size[0]; i++)
 				{
-					temp = Convert.ToString((int)lpBuf[i], 2);
+					temp = Convert.ToString(lpBuf[i], 2);
 					for (int j = temp.Length; j < 8; j++)
 						temp = "0" + temp;
 					sb.Append(temp);

@@ -110,7 +110,7 @@ namespace LinePrint.Logic
             for (int i = 0; i < _PList.Count; i++)
             {
                 if (_PList[i].DeviceHandle > 0)
-                    USB190DLL.CloseUSBPrinter((int)_PList[i].DeviceHandle);
+                    USB190DLL.CloseUSBPrinter(_PList[i].DeviceHandle);
                 else
                     bln = false;
             }
@@ -127,7 +127,7 @@ namespace LinePrint.Logic
                     // Each entry must be a handle written as an integer. A non-numeric entry
                     // throws, and the method then returns false, leaving later entries unclosed.
                     if (Convert.ToInt32(_PList[i]) > 0)
-                        USB190DLL.CloseUSBPrinter((int)Convert.ToInt32(_PList[i]));
+                        USB190DLL.CloseUSBPrinter(Convert.ToInt32(_PList[i]));
                     else
                         bln = false;
                 }
@@ -143,7 +143,7 @@ namespace LinePrint.Logic
         {
             try
             {
-                USB190DLL.CloseUSBPrinter((int)devicehandle);
+                USB190DLL.CloseUSBPrinter(devicehandle);
             }catch(Exception ex)
             {
  

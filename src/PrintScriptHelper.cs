@@ -190,11 +190,9 @@ namespace LinePrint.Logic
                         {
                             ///////带分隔符数字序列号（带###）
                             inTemp = index.ToString();
-                            string conS = "###";
-                            int B_bs_len = inTemp.Length;
                             // Padding to the number's own length never adds anything, so type 1
                             // inserts the bare number.
-                            str = str.Replace(conS, BuildFixLenStr(inTemp, B_bs_len, "", TDirection.Forward));
+                            str = str.Replace("###", BuildFixLenStr(inTemp, inTemp.Length, "", TDirection.Forward));
                         }
                         else if (pd.SerialTypeIndex == 2)
                         {
@@ -235,8 +233,7 @@ namespace LinePrint.Logic
         {
             string srcString = Convert.ToString(srcObj);
             string tempStr = "";
-            int padCount = 0;
-            padCount = length - srcString.Length;
+            int padCount = length - srcString.Length;
             if (padCount > 0)
             {
                 for (int i = 0; i < padCount; i++)
@@ -258,8 +255,7 @@ namespace LinePrint.Logic
         {
             // This order matters: the status must read "联机并就绪" before the script is sent. Early
             // returns leave the connection open; it is closed only after a send.
-            string res = "成功";
-            res = USB190PrinterHelper.ConnectPrinter(printerIndex);
+            string res = USB190PrinterHelper.ConnectPrinter(printerIndex);
             if (res != "成功")
                 return res;
 

@@ -393,19 +393,15 @@ namespace LinePrint.Logic
             else
                 sb.Append("01");
 
-            string param = sb.ToString();
-
-            return BuildSingleScript("材质直径份数", param);
+            return BuildSingleScript("材质直径份数", sb.ToString());
         }
 
         //处理脚本数据
         private static string BuildScript(Hashtable idsHT, TPrintDocParams docParams)
         {
             StringBuilder sb = new StringBuilder();
-            string temp = "";
             //清空打印机记忆
-            temp = BuildSingleScript("清空打印机", "");
-            sb.Append(temp);
+            sb.Append(BuildSingleScript("清空打印机", ""));
             //处理每一个打印项数据（按键值顺序）
             foreach (DictionaryEntry item in idsHT.Cast<DictionaryEntry>().OrderBy(e => e.Key))
             {
@@ -422,11 +418,7 @@ namespace LinePrint.Logic
         //停止
         private static string BStop()
         {
-            StringBuilder sb = new StringBuilder();
-            string temp = "";
-            temp = BuildSingleScript("清空打印机", "");
-            sb.Append(temp);
-            return sb.ToString();
+            return BuildSingleScript("清空打印机", "");
         }
 
         //按序号生成所有打印项的脚本字符串
@@ -448,8 +440,7 @@ namespace LinePrint.Logic
         {
             // The return value of SendStringToPrinter is ignored, so print failures are not
             // reported to the caller.
-            string scrt = BuildScript(idsHT, docParams);
-            TRawPrintHelper.SendStringToPrinter(strPrinterName, scrt);
+            TRawPrintHelper.SendStringToPrinter(strPrinterName, BuildScript(idsHT, docParams));
         }
 
         //打印处理

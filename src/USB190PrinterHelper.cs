@@ -174,11 +174,10 @@ namespace LinePrint.Logic
             unsafe
             {
                 int iRet = -1;
-			    String sTest = scriptText;
 			    uint[] udt = new uint[1];
 			    // The script is encoded with the system default code page so that Chinese content
 			    // survives the trip to the printer.
-			    byte[] myData = System.Text.Encoding.Default.GetBytes(sTest);
+			    byte[] myData = System.Text.Encoding.Default.GetBytes(scriptText);
 			    fixed (byte* p_an_action = myData)
 			    {
 				    fixed (uint* p_action = udt)
@@ -249,7 +248,7 @@ namespace LinePrint.Logic
 		/// <returns>USB打印机列表集合</returns>
 		private static unsafe List<string> getPrinterList()
 		{
-			List<string> printerList=new List<string>(); ;
+			List<string> printerList=new List<string>();
 			
 			byte[] lpBuf = new byte[256];
 			int iRet = -1;
@@ -262,8 +261,7 @@ namespace LinePrint.Logic
 			if (iRet <= 0)
 				return printerList;
 
-			char[] myChar = new char[256];
-			myChar = Encoding.Default.GetChars(lpBuf);
+			char[] myChar = Encoding.Default.GetChars(lpBuf);
 
 			// Names in the buffer are separated by '@'; turning each separator into '\0' lets the
 			// names be read one by one as terminated strings.
@@ -323,18 +321,17 @@ namespace LinePrint.Logic
 
             // 发送状态查询命令
 			int actWrite = -1;
-			string sTest = commandScript;
 			uint[] udt = new uint[1];
 			// The command is copied one char per byte, so it must be ASCII; the extra byte keeps a
 			// zero terminator.
-			byte[] myData = new byte[sTest.Length + 1];
-			for (int i = 0; i < sTest.Length; i++)
-				myData[i] = (byte)sTest[i];
+			byte[] myData = new byte[commandScript.Length + 1];
+			for (int i = 0; i < commandScript.Length; i++)
+				myData[i] = (byte)commandScript[i];
 			fixed (byte* p_an_action = myData)
 			{
 				fixed (uint* p_action = udt)
 				{
-                    actWrite = USB190DLL.WriteUSBPrinter(printerInfo.DeviceHandle, p_an_action, (uint)sTest.Length, p_action);
+                    actWrite = USB190DLL.WriteUSBPrinter(printerInfo.DeviceHandle, p_an_action, (uint)commandScript.Length, p_action);
 				}
 			}
 			

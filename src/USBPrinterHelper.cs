@@ -48,8 +48,7 @@ namespace LinePrint.Logic
                 return rList;
             }
 
-            char[] deviceListNomalChar = new char[256];
-            deviceListNomalChar = Encoding.Default.GetChars(deviceListNomalByte);
+            char[] deviceListNomalChar = Encoding.Default.GetChars(deviceListNomalByte);
             // Each '@' becomes a terminator, so "A@B@" turns into "A\0B\0". The pointer walk below
             // can then read each name as a null-terminated string.
             for (int i = 0; i < new string(deviceListNomalChar).Length; i++)
@@ -335,12 +334,11 @@ namespace LinePrint.Logic
             else
             {
                 int errCode = -1;  //返回值：-1：失败；1：成功
-                string ucSendDataStr = scriptStr;
                 uint[] lenpoint = new uint[1];
                 // Print scripts are encoded as GBK so that Chinese text reaches the printer
                 // intact. Control commands elsewhere use the system default encoding or a raw byte
                 // cast.
-                byte[] ucSendDataByte = Encoding.GetEncoding("gbk").GetBytes(ucSendDataStr);
+                byte[] ucSendDataByte = Encoding.GetEncoding("gbk").GetBytes(scriptStr);
                 fixed (byte* SnedFixByte = ucSendDataByte)
                 {
                     fixed (uint* LenFixpoint = lenpoint)
@@ -403,21 +401,19 @@ namespace LinePrint.Logic
             if (Common.Session.isJianChe)
             {
                 int errCode = -1;  //-1：失败 1：成功
-                string ucSendDataStr = commandScript;
                 uint[] lenpoint = new uint[1];
 
                 // Each char is cast to its low 8 bits, so commands must be single-byte text. The
                 // extra zero byte is not included in the sent length.
-                byte[] temByte = new byte[(ucSendDataStr.Length + 1)];
-                for (int i = 0; i < ucSendDataStr.Length; i++)
-                    temByte[i] = (byte)ucSendDataStr[i];
+                byte[] temByte = new byte[(commandScript.Length + 1)];
+                for (int i = 0; i < commandScript.Length; i++)
+                    temByte[i] = (byte)commandScript[i];
 
                 fixed (byte* pSendData = temByte)
                 {
                     fixed (uint* pLenPoint = lenpoint)
                     {
-                        uint len = (uint)ucSendDataStr.Length;
-                        errCode = USB190DLL.WriteUSBPrinter(pinfo.DeviceHandle, pSendData, len, pLenPoint);
+                        errCode = USB190DLL.WriteUSBPrinter(pinfo.DeviceHandle, pSendData, (uint)commandScript.Length, pLenPoint);
                     }
                 }
                 if (errCode <= 0)
@@ -511,20 +507,18 @@ namespace LinePrint.Logic
             if (Common.Session.isJianChe)
             {
                 int errCode = -1;  //-1：失败 1：成功
-                string ucSendDataStr = commandScript;
                 uint[] lenpoint = new uint[1];
 
                 // The same single-byte cast rule applies as in the index overload.
-                byte[] temByte = new byte[(ucSendDataStr.Length + 1)];
-                for (int i = 0; i < ucSendDataStr.Length; i++)
-                    temByte[i] = (byte)ucSendDataStr[i];
+                byte[] temByte = new byte[(commandScript.Length + 1)];
+                for (int i = 0; i < commandScript.Length; i++)
+                    temByte[i] = (byte)commandScript[i];
 
                 fixed (byte* pSendData = temByte)
                 {
                     fixed (uint* pLenPoint = lenpoint)
                     {
-                        uint len = (uint)ucSendDataStr.Length;
-                        errCode = USB190DLL.WriteUSBPrinter(curPrinter.DeviceHandle, pSendData, len, pLenPoint);
+                        errCode = USB190DLL.WriteUSBPrinter(curPrinter.DeviceHandle, pSendData, (uint)commandScript.Length, pLenPoint);
                     }
                 }
                 if (errCode <= 0)

@@ -100,7 +100,7 @@ namespace LinePrint.Logic
             StringBuilder sbPrint = new StringBuilder(256);
             string str = "";
             string inTemp = "";
-            string scriptTemp = JiaXiaoHe.UpDn.ToString();
+            string upDnText = JiaXiaoHe.UpDn.ToString();
             
             // Each serial value produces a complete page block, so the number of pages equals end
             // - start + 1 multiplied by RepeatCount copies.
@@ -125,7 +125,7 @@ namespace LinePrint.Logic
                 // otherwise "+000" is used.
                 if (JiaXiaoHe.HCXH == 1)
                 {
-                    sbPrint.AppendLine(string.Format(Data.ZPL.PageLandscapeOffset, '+' + scriptTemp)); //横向偏移调整指令
+                    sbPrint.AppendLine(string.Format(Data.ZPL.PageLandscapeOffset, '+' + upDnText)); //横向偏移调整指令
                 }
                 else
                 {

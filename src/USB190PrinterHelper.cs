@@ -174,15 +174,15 @@ namespace LinePrint.Logic
             unsafe
             {
                 int iRet = -1;
-			    uint[] udt = new uint[1];
+			    uint[] written = new uint[1];
 			    // The script is encoded with the system default code page so that Chinese content
 			    // survives the trip to the printer.
 			    byte[] myData = System.Text.Encoding.Default.GetBytes(scriptText);
-			    fixed (byte* p_an_action = myData)
+			    fixed (byte* pBuffer = myData)
 			    {
-				    fixed (uint* p_action = udt)
+				    fixed (uint* pCount = written)
 				    {
-					    iRet = USB190DLL.WriteUSBPrinter(printerInfo.DeviceHandle, p_an_action, (uint)myData.Length, p_action);
+					    iRet = USB190DLL.WriteUSBPrinter(printerInfo.DeviceHandle, pBuffer, (uint)myData.Length, pCount);
 				    }
 			    }
 			    // Any positive return from the driver counts as success; the failure message
@@ -252,9 +252,9 @@ namespace LinePrint.Logic
 			
 			byte[] lpBuf = new byte[256];
 			int iRet = -1;
-			fixed (byte* p_an_action = lpBuf)
+			fixed (byte* pBuffer = lpBuf)
 			{
-				iRet = USB190DLL.EnumUSBPrinter(p_an_action);
+				iRet = USB190DLL.EnumUSBPrinter(pBuffer);
 			}
             
 			// The return value is the number of printers; zero or less yields an empty list.
@@ -298,9 +298,9 @@ namespace LinePrint.Logic
 			byte[] lpBuf = new byte[Encoding.Default.GetByteCount(name) + 1];
 			Encoding.Default.GetBytes(name, 0, name.Length, lpBuf, 0);
 
-			fixed (byte* p_an_action = lpBuf)
+			fixed (byte* pBuffer = lpBuf)
 			{
-				iRet = USB190DLL.OpenUSBPrinter(p_an_action);
+				iRet = USB190DLL.OpenUSBPrinter(pBuffer);
 			}
             return iRet;
 		}
@@ -321,17 +321,17 @@ namespace LinePrint.Logic
 
             // 发送状态查询命令
 			int actWrite = -1;
-			uint[] udt = new uint[1];
+			uint[] written = new uint[1];
 			// The command is copied one char per byte, so it must be ASCII; the extra byte keeps a
 			// zero terminator.
 			byte[] myData = new byte[commandScript.Length + 1];
 			for (int i = 0; i < commandScript.Length; i++)
 				myData[i] = (byte)commandScript[i];
-			fixed (byte* p_an_action = myData)
+			fixed (byte* pBuffer = myData)
 			{
-				fixed (uint* p_action = udt)
+				fixed (uint* pCount = written)
 				{
-                    actWrite = USB190DLL.WriteUSBPrinter(printerInfo.DeviceHandle, p_an_action, (uint)commandScript.Length, p_action);
+                    actWrite = USB190DLL.WriteUSBPrinter(printerInfo.DeviceHandle, pBuffer, (uint)commandScript.Length, pCount);
 				}
 			}
 			
@@ -341,13 +341,13 @@ namespace LinePrint.Logic
 			byte[] lpBuf = new byte[100];
 			uint[] size = new uint[1];
 			int iRet = -1;
-			fixed (byte* p_an_action = lpBuf)
+			fixed (byte* pBuffer = lpBuf)
 			{
-				fixed (uint* p_action = size)
+				fixed (uint* pCount = size)
 				{
                     // Reads up to 20 bytes; each byte becomes 8 bits, so two bytes give the 16-bit
                     // string parsed below.
-                    iRet = USB190DLL.ReadUSBPrinter(printerInfo.DeviceHandle, p_an_action, 20, p_action);
+                    iRet = USB190DLL.ReadUSBPrinter(printerInfo.DeviceHandle, pBuffer, 20, pCount);
 				}
 			}
 

@@ -35,15 +35,15 @@ namespace LinePrint.Logic
             // The DLL writes all printer names into this 256-byte buffer, separated by '@'. It
             // returns the number of names.
             byte[] deviceListNomalByte = new byte[256];
-            int nomalPrnNames = -1;
+            int nomalPrnCount = -1;
             fixed (byte* deviceListNomalPoint = deviceListNomalByte)
             {
                 //发送该函数 获取打印机名称
-                nomalPrnNames = USB190DLL.EnumUSBPrinter(deviceListNomalPoint);
+                nomalPrnCount = USB190DLL.EnumUSBPrinter(deviceListNomalPoint);
             }
             // Zero or a negative count means no printers or a failure, and both give an empty
             // list.
-            if (nomalPrnNames <= 0)
+            if (nomalPrnCount <= 0)
             {
                 return rList;
             }
@@ -63,7 +63,7 @@ namespace LinePrint.Logic
                 char* devNom = devNomMov;
                 // The walk moves forward by the name length plus one terminator. It trusts the
                 // returned count to match the number of separators in the buffer.
-                for (int i = 0; i < nomalPrnNames; i++)
+                for (int i = 0; i < nomalPrnCount; i++)
                 {   //根据分隔符 分隔字符串，并加到数据源里  
                     rList.Add(new string(devNom));
                     devNom += new string(devNom).Length; //数据下标移动，并加1 
@@ -424,7 +424,7 @@ namespace LinePrint.Logic
                 {
                     byte[] revDatachar = new byte[100];
                     uint[] revLenCounts = new uint[1];
-                    int returnRevLen = -100;
+                    int readResult = -100;
 
                     fixed (byte* revData = revDatachar)
                     {
@@ -432,11 +432,11 @@ namespace LinePrint.Logic
                         {
                             // Reads at most 20 bytes into the 100-byte buffer. Only a return of
                             // exactly 1 counts as success.
-                            returnRevLen = USB190DLL.ReadUSBPrinter(pinfo.DeviceHandle, revData, 20, revLenpoint);
+                            readResult = USB190DLL.ReadUSBPrinter(pinfo.DeviceHandle, revData, 20, revLenpoint);
                         }
                     }
 
-                    if (returnRevLen == 1)
+                    if (readResult == 1)
                     {
                         System.Text.StringBuilder sb = new StringBuilder();
                         string _stab = "";
@@ -456,7 +456,7 @@ namespace LinePrint.Logic
                     }
                     else
                     {
-                        return "读取返回信息异常：" + pinfo.DeviceHandle.ToString() + "," + returnRevLen.ToString() + Environment.NewLine + "    读取状态信息函数执行结果异常！";
+                        return "读取返回信息异常：" + pinfo.DeviceHandle.ToString() + "," + readResult.ToString() + Environment.NewLine + "    读取状态信息函数执行结果异常！";
                     }
                 }
             }
@@ -529,7 +529,7 @@ namespace LinePrint.Logic
                 {
                     byte[] revDatachar = new byte[100];
                     uint[] revLenCounts = new uint[1];
-                    int returnRevLen = -100;
+                    int readResult = -100;
 
                     fixed (byte* revData = revDatachar)
                     {
@@ -537,11 +537,11 @@ namespace LinePrint.Logic
                         {
                             // As in the index overload, only a return of exactly 1 from the read
                             // counts as success.
-                            returnRevLen = USB190DLL.ReadUSBPrinter(curPrinter.DeviceHandle, revData, 20, revLenpoint);
+                            readResult = USB190DLL.ReadUSBPrinter(curPrinter.DeviceHandle, revData, 20, revLenpoint);
                         }
                     }
 
-                    if (returnRevLen == 1)
+                    if (readResult == 1)
                     {
                         System.Text.StringBuilder sb = new StringBuilder();
                         string _stab = "";
@@ -557,7 +557,7 @@ namespace LinePrint.Logic
                     }
                     else
                     {
-                        return "读取返回信息异常：" + curPrinter.DeviceHandle.ToString() + "," + returnRevLen.ToString() + Environment.NewLine + "    读取状态信息函数执行结果异常！";
+                        return "读取返回信息异常：" + curPrinter.DeviceHandle.ToString() + "," + readResult.ToString() + Environment.NewLine + "    读取状态信息函数执行结果异常！";
                     }
                 }
             }
